@@ -52,10 +52,10 @@ internal sealed class SettingsForm : Form
         AutoScaleMode=AutoScaleMode.None;
         useCycle.Checked = source.UseCycleEnabled;
         // Clamped because setting NumericUpDown.Value outside Minimum–Maximum throws.
-        use.Value = Math.Clamp(source.UseMinutes, 1, 1440);
-        locked.Value = Math.Clamp(source.LockMinutes, 1, 1440);
+        use.Value = Math.Min(Math.Max(source.UseMinutes, 1), 1440);
+        locked.Value = Math.Min(Math.Max(source.LockMinutes, 1), 1440);
         idleEnabled.Checked = source.IdleShutdownEnabled;
-        idle.Value = Math.Clamp(source.IdleShutdownMinutes, 1, 1440);
+        idle.Value = Math.Min(Math.Max(source.IdleShutdownMinutes, 1), 1440);
         // The Fill panel is added before the edge panels so the top and bottom bars claim their
         // space first and the content fills the rest.
         Controls.Add(content);

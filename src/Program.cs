@@ -1,0 +1,10 @@
+namespace HomelandKidsPC;
+
+internal static class Program
+{
+    [STAThread]
+    static void Main()
+    {
+        Application.EnableVisualStyles();
+    }
+}
