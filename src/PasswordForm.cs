@@ -76,6 +76,9 @@ internal sealed class PasswordForm : Form
         // The bottom panel is added after the fill layout so it docks first and takes its 64
         // pixels; the layout fills the rest.
         Controls.Add(bottom);
+        // Enter is an input key for the box, so the accept button does not take it first in
+        // create mode.
+        password.PreviewKeyDown += (_, e) => e.IsInputKey |= e.KeyCode == Keys.Enter;
         password.KeyDown += (_, e) =>
         {
             if (e.KeyCode != Keys.Enter) return;

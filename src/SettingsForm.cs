@@ -180,7 +180,7 @@ internal sealed class SettingsForm : Form
         return h;
     }
     void SaveAndClose(Settings source){
-        if(!string.IsNullOrWhiteSpace(newPassword.Text) && newPassword.Text.Length<4){MessageBox.Show("Mật khẩu mới phải có ít nhất 4 ký tự.","HOMELAND KIDS PC");return;}
+        if(!string.IsNullOrWhiteSpace(newPassword.Text) && newPassword.Text.Trim().Length<4){MessageBox.Show("Mật khẩu mới phải có ít nhất 4 ký tự.","HOMELAND KIDS PC");return;}
         // Both fields must match exactly, and both empty passes as no change.
         if(newPassword.Text!=confirmPassword.Text){MessageBox.Show("Mật khẩu mới và xác nhận mật khẩu không khớp.","HOMELAND KIDS PC");return;}
         // Result is the same object as source and is updated in place.

@@ -12,7 +12,19 @@ public class PasswordFormTests
         var accept = (Button)form.AcceptButton;
         Assert.Equal("Xác nhận", accept.Text);
 
+        // Enter in the first box goes through the message loop's pre-processing, where the accept
+        // button may take it, and only then to the box; it must move on to the confirmation.
         password.Text = "abcd";
+        // 0x100 is WM_KEYDOWN.
+        var enter = Message.Create(password.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero);
+        Assert.Equal(0, FormTest.MessageBoxes(() =>
+        {
+            if (password.PreProcessControlMessage(ref enter) != PreProcessControlState.MessageProcessed)
+                typeof(TextBox).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(password, new object[] { enter });
+        }));
+        Assert.True(confirmation.Focused);
+        Assert.Equal(DialogResult.None, form.DialogResult);
+
         confirmation.Text = "abce";
         Assert.Equal(1, FormTest.MessageBoxes(accept.PerformClick));
         Assert.Equal(DialogResult.None, form.DialogResult);
